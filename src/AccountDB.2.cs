@@ -3,7 +3,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 
-using Microsoft.Practices.EnterpriseLibrary.Data;
 
 
 using Common;

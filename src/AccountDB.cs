@@ -2,16 +2,13 @@ using System;
 using System.Data;
 using System.Web;
 using System.Windows.Forms;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
 using Common;
-using Common.CommonTasks;
-using Microsoft.Practices.EnterpriseLibrary.Data.Sql;   
 using System.Data.OleDb;
 
 namespace DataAccess
 {
-    public class AccountDB
+    public partial class AccountDB
     {
         /// <summary>
         /// Builds the day-book rows for vouchers dated fromDate to toDate, both ends inclusive.
@@ -223,6 +220,20 @@ namespace DataAccess
             finally
             {
                 if (con != null) con.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The accounts of the final accounts (trading, profit and loss, balance sheet), acmastid
+        /// first, in print order.
+        /// </summary>
+        public DataSet getAcTopTree()
+        {
+            string strSql = "SELECT AcMastId, Account, AccountK, AcParentId, Type, BalSheet, DrCr, PrintOrder FROM Account WHERE R=0 AND T=0 ORDER BY PrintOrder";
+            DataBase myData = new DataBase();
+            using (IDbConnection conn = myData.GetConnection())
+            {
+                return myData.ExecuteDataset(conn, CommandType.Text, strSql);
             }
         }
     }

@@ -8,8 +8,6 @@ using System.Data.SqlClient;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Net.Sockets;
-using Microsoft.SqlServer.Management.Common;
-using Microsoft.SqlServer.Management.Smo;
 namespace DataAccess
 {
     public class DALHelper
