@@ -460,6 +460,7 @@ namespace DataAccess
                         if (SendARP(BitConverter.ToInt32(ipHostEntry.AddressList[i].GetAddressBytes(), 0), 0, macAddr, ref macAddrLen) != 0)
                         {
                             MAC_Address = getMotherBoardID();
+                            continue;
                         }
 
                         System.Text.StringBuilder macAdd = new System.Text.StringBuilder();
