@@ -209,8 +209,7 @@ namespace DataAccess
                 addInParameter(command, "@id", DbType.String, row[idColumn, version].ToString());
                 addInParameter(command, "@entry", DbType.String, entry.ToString());
                 addInParameter(command, "@tno", DbType.String, table.Columns.Contains("TNO") ? row["TNO", version] : null);
-                if (insertSql.Contains("@user"))
-                    addInParameter(command, "@user", DbType.String, Settings.userInfo.userId);
+                addInParameter(command, "@user", DbType.String, Settings.userInfo.userId);
                 command.ExecuteNonQuery();
             }
         }
