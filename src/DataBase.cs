@@ -47,13 +47,20 @@ namespace DataAccess
         public DataSet ExecuteDataset(IDbConnection conn, DbCommand command)
         {
             DataSet ds = new DataSet();
-            command.Connection = (DbConnection)conn;
-            using (DbDataAdapter adapter = Factory.CreateDataAdapter())
+            using (DbDataAdapter adapter = selectAdapter(conn, command))
             {
-                adapter.SelectCommand = command;
                 adapter.Fill(ds);
             }
             return ds;
+        }
+
+        /// <summary>An adapter that runs command on conn.</summary>
+        private static DbDataAdapter selectAdapter(IDbConnection conn, DbCommand command)
+        {
+            DbDataAdapter adapter = Factory.CreateDataAdapter();
+            command.Connection = (DbConnection)conn;
+            adapter.SelectCommand = command;
+            return adapter;
         }
 
         public object ExecuteScalar(IDbConnection conn, CommandType commandType, string commandText)
@@ -118,10 +125,8 @@ namespace DataAccess
         public void FillDataset(DbCommand command, DataSet ds, string tableName)
         {
             using (IDbConnection conn = GetConnection())
-            using (DbDataAdapter adapter = Factory.CreateDataAdapter())
+            using (DbDataAdapter adapter = selectAdapter(conn, command))
             {
-                command.Connection = (DbConnection)conn;
-                adapter.SelectCommand = command;
                 adapter.Fill(ds, tableName);
             }
         }
@@ -133,10 +138,8 @@ namespace DataAccess
             {
                 DbCommand command = getSqlStringCommand("SELECT * FROM " + table.TableName + " WHERE " + idColumn + "=@id");
                 addInParameter(command, "@id", DbType.String, id);
-                command.Connection = (DbConnection)conn;
-                using (DbDataAdapter adapter = Factory.CreateDataAdapter())
+                using (DbDataAdapter adapter = selectAdapter(conn, command))
                 {
-                    adapter.SelectCommand = command;
                     adapter.Fill(table);
                 }
             }
@@ -230,10 +233,9 @@ namespace DataAccess
         public void UpdateDataset(DataSet ds, EntryEnum entry, IDbTransaction tran, string tableName, string idColumn)
         {
             DataTable table = ds.Tables[tableName];
-            using (DbDataAdapter adapter = Factory.CreateDataAdapter())
+            using (DbDataAdapter adapter = selectAdapter(tran.Connection, getSqlStringCommand("SELECT * FROM " + table.TableName)))
             using (DbCommandBuilder builder = Factory.CreateCommandBuilder())
             {
-                adapter.SelectCommand = (DbCommand)createCommand(tran.Connection, CommandType.Text, "SELECT * FROM " + table.TableName);
                 adapter.SelectCommand.Transaction = (DbTransaction)tran;
                 builder.DataAdapter = adapter;
                 builder.ConflictOption = ConflictOption.OverwriteChanges;
