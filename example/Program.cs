@@ -24,8 +24,9 @@ namespace Example
                 case "sql": ds = new DALHelper().excuteAnySqlCommandString(text); break;
                 default: Console.Error.WriteLine("usage: Example.exe god | forms CONDITION | ifsc TEXT | sql QUERY"); return 2;
             }
-            foreach (DataRow row in ds.Tables[0].Rows)
-                Console.WriteLine(string.Join(" | ", row.ItemArray));
+            foreach (DataTable table in ds.Tables)
+                foreach (DataRow row in table.Rows)
+                    Console.WriteLine(string.Join(" | ", row.ItemArray));
             return 0;
         }
     }
