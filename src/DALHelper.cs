@@ -58,6 +58,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             IDbConnection con = db.GetConnection();
             string strDB = con.Database;
+            con.Dispose();
             return getLastBackUpDate(strDB);
         }
 
@@ -79,6 +80,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             IDbConnection con = db.GetConnection();
             string strDB = con.Database;
+            con.Dispose();
             return getLastBackUpLogDate(strDB);
         }
 
@@ -173,7 +175,7 @@ namespace DataAccess
 
                 throw ex;
             }
-            return double.Parse(obj.ToString());
+            return (obj != null && obj != DBNull.Value) ? double.Parse(obj.ToString()) : 0;
 
         }
 
@@ -284,7 +286,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return objStatus.ToString();
+            return (objStatus != null && objStatus != DBNull.Value) ? objStatus.ToString() : string.Empty;
 
         }
 
@@ -304,7 +306,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return objLastExDt.ToString();
+            return (objLastExDt != null && objLastExDt != DBNull.Value) ? objLastExDt.ToString() : string.Empty;
         }
 
         public decimal getCheckSumOfTable(string tableName)
@@ -316,7 +318,7 @@ namespace DataAccess
             {
                 chkSumVal = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return chkSumVal == null ? new decimal(0) : decimal.Parse(chkSumVal.ToString());
+            return chkSumVal == null || chkSumVal == DBNull.Value ? new decimal(0) : decimal.Parse(chkSumVal.ToString());
 
         }
 
@@ -502,7 +504,8 @@ namespace DataAccess
                     {
                         if (SendARP((int)ipHostEntry.AddressList[i].Address, 0, macAddr, ref macAddrLen) != 0)
                         {
-                            MAC_Address = getMotherBoardID();
+                            MAC_Address = MAC_Address + "," + getMotherBoardID();
+                            continue;
                         }
                         System.Text.StringBuilder macAdd = new System.Text.StringBuilder();
 
@@ -527,11 +530,13 @@ namespace DataAccess
             string mbInfo = "NA";
             try
             {
-                ManagementObjectSearcher mbs = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BaseBoard");
-                ManagementObjectCollection mbscollection = mbs.Get();
-                foreach (ManagementObject mo in mbscollection)
+                using (ManagementObjectSearcher mbs = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BaseBoard"))
+                using (ManagementObjectCollection mbscollection = mbs.Get())
                 {
-                    mbInfo = mo["SerialNumber"].ToString();
+                    foreach (ManagementObject mo in mbscollection)
+                    {
+                        mbInfo = mo["SerialNumber"].ToString();
+                    }
                 }
                 return mbInfo;
             }
@@ -545,9 +550,11 @@ namespace DataAccess
         {
             try
             {
-                Ping ping = new Ping();
-                PingReply reply = ping.Send(hostNameOrAddress, 1000);
-                return reply.Status == IPStatus.Success;
+                using (Ping ping = new Ping())
+                {
+                    PingReply reply = ping.Send(hostNameOrAddress, 1000);
+                    return reply.Status == IPStatus.Success;
+                }
             }
             catch (Exception ex)
             {

@@ -570,7 +570,7 @@ namespace DataAccess
             }
 
             DataSet myLocDS = myLocDB.getByID(strLocID);
-            if (hoLocId == string.Empty)
+            if (hoLocId == string.Empty && myLocDS.Tables[0].Rows.Count > 0)
             {
                 return Utility.CleanDate(myLocDS.Tables[0].Rows[0]["bookBeginDt"].ToString());
             }
@@ -580,7 +580,7 @@ namespace DataAccess
             }
             hoBookBeginDt=Utility.CleanDate(myLocDS.Tables[0].Rows[0]["bookBeginDt"].ToString());
 
-            if (DateTime.Parse(strYrBeginDt) > DateTime.Parse(hoBookBeginDt))
+            if (strYrBeginDt == string.Empty || (hoBookBeginDt != string.Empty && DateTime.Parse(strYrBeginDt) > DateTime.Parse(hoBookBeginDt)))
             {
                 return hoBookBeginDt;
             }

@@ -68,7 +68,7 @@ namespace DataAccess
             DataBase myData = new DataBase();
 
             string safeFormId = formId == null ? string.Empty : formId.Replace("'", "''");
-            string strSql = "SELECT FormId,Remark FROM Form where Form.R=0 and Form.T=0 and Form.FormId='" + safeFormId + "'";
+            string strSql = "SELECT Remark FROM Form where Form.R=0 and Form.T=0 and Form.FormId='" + safeFormId + "'";
             string Remark= string.Empty;
             IDbConnection conn = myData.GetConnection();
             try

@@ -34,6 +34,8 @@ namespace DataAccess.Tests
             DALHelper helper = new DALHelper();
             Assert.Equal("Running", helper.getScheduleStatus("BACKUP"));
             Assert.Equal(new DateTime(2026, 5, 1, 10, 30, 0).ToString(), helper.getLastScheduleRunDt("SMS"));
+            Assert.Equal("", helper.getScheduleStatus("none"));
+            Assert.Equal("", helper.getLastScheduleRunDt("none"));
             Assert.Equal(new DateTime(2026, 5, 3).ToString(), helper.getLastSyncDate("SyncMastId LIKE 'SY%'"));
             Assert.Equal("", helper.getLastSyncDate("SyncMastId='none'"));
             Assert.Equal("SY2", DALHelper.getNextDisplayId("SELECT min(SyncMastId) FROM SyncMast WHERE SyncMastId > 'SY1'"));
@@ -98,6 +100,8 @@ namespace DataAccess.Tests
 
             Assert.Equal(expected, DALHelper.GetMAC_AddressByHostName(machine));
             Assert.Contains(expected, DALHelper.GetMAC_AddressListByHostName(machine).Split(','));
+            // 127.0.0.2 answers a ping, but no interface holds it: SendARP fails, the motherboard ID stands in.
+            Assert.Equal(DALHelper.getMotherBoardID(), DALHelper.GetMAC_AddressByHostName("127.0.0.2"));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace DataAccess.Tests
             FormDS added = new FormDS();
             added.Tables["Form"].Rows.Add("FRM1", "first");
             Assert.True(forms.post(added, EntryEnum.Add));
-            Assert.Equal("FRM1", forms.getFormIDIsExist("FRM1"));
+            Assert.Equal("first", forms.getFormIDIsExist("FRM1"));
 
             FormDS edited = new FormDS();
             forms.fillByID(edited, "FRM1");
