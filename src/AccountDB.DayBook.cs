@@ -28,17 +28,17 @@ namespace DataAccess
 
             // "#ALL" is the sentinel for no branch filter. Single quotes are doubled because the
             // value is concatenated into SQL text, and a null id becomes an empty string.
-            if ((locId != "#ALL"))
+            if (locId != "#ALL")
                 condi = "LocId ='" + (locId ?? "").Replace("'", "''") + "'";
             // Appended with AND so the branch and section filters combine. When only the section
             // is filtered it reads "1=1 AND SecId = ...".
-            if ((secId != "#ALL"))
+            if (secId != "#ALL")
                 condi = condi + " AND SecId ='" + (secId ?? "").Replace("'", "''") + "'";
         
 
             // Text placed right after the view name in the FROM clause, so it has to be a valid
             // table hint or empty.
-            string dbNoLOckString = Common.Settings.dbNoLockString;
+            string dbNoLockString = Common.Settings.dbNoLockString;
 
 
             ConfigMastDB configMastDB = new ConfigMastDB();
@@ -112,11 +112,11 @@ namespace DataAccess
             // referenced here.
             if (isCore == 1)
             {
-                strSql = strSql + " FROM DayBookViewCore " + dbNoLOckString;
+                strSql = strSql + " FROM DayBookViewCore " + dbNoLockString;
             }
             else
             {
-                strSql = strSql + " FROM DayBookView " + dbNoLOckString;
+                strSql = strSql + " FROM DayBookView " + dbNoLockString;
             }
             // The dates are compared as quoted literals, so their format must be one the server
             // converts to a date. The GROUP BY repeats each CASE from the SELECT list exactly,

@@ -17,7 +17,7 @@ namespace DataAccess
         private DataSet getDayBookOLD(string fromDate, string toDate, string locId, string secId,string condiString)
         {
             string sqlCmd;
-            string sConnectionString = Settings.dbNoLockString;
+            string dbNoLockString = Settings.dbNoLockString;
             string condition;
 
              // The condition starts as "1=1" so the section filter can always be joined on with "
@@ -37,7 +37,6 @@ namespace DataAccess
              {
                  condition = condition + " AND Billmast.SecId ='" + (secId ?? "").Replace("'", "''") + "'";
           } 
-            sConnectionString = Settings.dbNoLockString;
              // The value of Settings.dbNoLockString is appended after each table name in the FROM
              // and JOIN clauses below.
              sqlCmd = "SELECT Billmast.DT,Billmast.UN,Billmast.UC,voucher.ACMASTID, " +
@@ -86,33 +85,33 @@ namespace DataAccess
                         "SUM(CASE DescACMast.ACACTID WHEN  '#ACACTCASH'   " +
                         "THEN 0.00 ELSE VOUCHER.CR END  " +
                         ") AS AJCR  " +
-                        "FROM Billmast  " +sConnectionString+" " +
+                        "FROM Billmast  " +dbNoLockString+" " +
                         "INNER JOIN voucher  " +
                         "ON Billmast.BillmastId = voucher.BillMastId " +
                         "AND Voucher.R = 0   " +
-                        "LEFT OUTER JOIN Narration  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN Narration  " + dbNoLockString + " " +
                         "ON Billmast.BillmastId = Narration.BillMastId " +
                         "AND Narration.R = 0   " +
-                        "LEFT OUTER JOIN VoucherBillType  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN VoucherBillType  " + dbNoLockString + " " +
                         "ON Billmast.VcTypeSubId = VoucherBillType.VoucherbilltypeId " +
                         "AND VoucherBillType.R = 0   " +
-                        "LEFT OUTER JOIN AcSub  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN AcSub  " + dbNoLockString + " " +
                         "ON voucher.AcSubId = AcSub.AcMastId " +
                         "AND AcSub.R = 0   " +
-                        "LEFT OUTER JOIN AcMastK " + sConnectionString + " " +
+                        "LEFT OUTER JOIN AcMastK " + dbNoLockString + " " +
                         "ON Acsub.AcMastId = AcmastK.AcmastId   " +
                         "AND AcmastK.R = 0   " +
                         "AND AcmastK.Lang = '" + Settings.generalSetting.lang + "' " +
-                        "LEFT OUTER JOIN AcHead  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN AcHead  " + dbNoLockString + " " +
                         "ON voucher.AcHeadId = AcHead.AcMastId " +
                         "AND AcHead.R = 0   " +
-                        "LEFT OUTER JOIN Account  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN Account  " + dbNoLockString + " " +
                         "ON voucher.AcMastId = Account.AcMastId " +
                         "AND Account.R = 0   " +
-                        "LEFT OUTER JOIN DescACMast  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN DescACMast  " + dbNoLockString + " " +
                         "ON VOUCHER.DescAcMastId = DescACMast.ACMASTID " +
                         "AND DescACMast.R = 0   " +
-                        "LEFT OUTER JOIN PartyAll  " + sConnectionString + " " +
+                        "LEFT OUTER JOIN PartyAll  " + dbNoLockString + " " +
                         "ON AcSub.PartyMastId = PartyAll.PartyMastId " +
                         "WHERE Billmast.R = 0   " +
                         "AND Billmast.T = 0    " +
@@ -212,10 +211,7 @@ namespace DataAccess
             // filled before that, so it stays usable after disposal.
             try
             {
-                DataSet dsAccountSummary =
-                    objData.ExecuteDataset(con, CommandType.Text, sqlCmd);
-
-                return dsAccountSummary;
+                return objData.ExecuteDataset(con, CommandType.Text, sqlCmd);
             }
             finally
             {
