@@ -43,10 +43,7 @@ namespace DataAccess
             DateTime bookBeginDt = DateTime.Parse(strBookBeginDt);
             if (strLocID != "#ALL")
             {
-                LocDB myLoc = new LocDB();
-                string hoBookBeginDt;
-                hoBookBeginDt = getHoBookBeginDt(strLocID);
-                bookBeginDt = DateTime.Parse(hoBookBeginDt);
+                bookBeginDt = DateTime.Parse(getHoBookBeginDt(strLocID));
             }
 
             string strSql;
@@ -278,18 +275,18 @@ namespace DataAccess
 
             DataBase myData = new DataBase();
             string strSql = "SELECT ywiseId FROM Ywise WHERE Dt='" + sqlText(yearEndDt) + "' AND LocId='" + sqlText(strLocID) + "' AND R=0 AND T=0";
-            string stract = string.Empty;
+            string strYwiseId = string.Empty;
 
             using (IDbConnection conn = myData.GetConnection())
             {
                 object objywiseid = myData.ExecuteScalar(conn, System.Data.CommandType.Text, strSql);
                 if (objywiseid != System.DBNull.Value && objywiseid != null)
                 {
-                    stract = objywiseid.ToString().Trim();
+                    strYwiseId = objywiseid.ToString().Trim();
                 }
             }
 
-            return stract;
+            return strYwiseId;
 
         }
                  
@@ -300,7 +297,7 @@ namespace DataAccess
 
             using (IDbConnection conn = myData.GetConnection())
             {
-                int st_upd = myData.ExecuteNonQuery(conn, CommandType.Text, strUpdateCommand);
+                myData.ExecuteNonQuery(conn, CommandType.Text, strUpdateCommand);
             }
         }
 
@@ -526,9 +523,9 @@ namespace DataAccess
             DataBase myData = new DataBase();
             string strSql = "Select * from Ywise  where 1=1 ";
             DataSet myDS;
-            using (IDbConnection trExSta = myData.GetConnection())
+            using (IDbConnection conn = myData.GetConnection())
             {
-                myDS = myData.ExecuteDataset(trExSta, CommandType.Text, strSql);
+                myDS = myData.ExecuteDataset(conn, CommandType.Text, strSql);
             }
 
             myDS.Tables[0].TableName = "ywise";
@@ -540,10 +537,10 @@ namespace DataAccess
         public void DeleteYwisebyLocid(string strYrEndDt, string strLocID, IDbTransaction tran)
         {
             DataBase myData = new DataBase();
-            string str1;
-            str1 =" delete from ywise  where locid= '" + sqlText(strLocID) + "' and dt='" + sqlText(strYrEndDt) + "'";                
+            string strSql;
+            strSql =" delete from ywise  where locid= '" + sqlText(strLocID) + "' and dt='" + sqlText(strYrEndDt) + "'";                
               
-            myData.ExecuteNonQuery(tran, CommandType.Text, str1);
+            myData.ExecuteNonQuery(tran, CommandType.Text, strSql);
           
             
         }
@@ -553,20 +550,20 @@ namespace DataAccess
             
             LocDB myLocDB = new LocDB();
             string hoLocId = myLocDB.getHoLocID();
-            string strYrBeginDt=string.Empty;
             string hoBookBeginDt=string.Empty;
+            string locBookBeginDt=string.Empty;
             if (hoLocId != string.Empty)
             {
                 DataSet myHoLocDS=myLocDB.getByID(hoLocId);
                 if (myHoLocDS.Tables[0].Rows.Count > 0 && myHoLocDS.Tables[0].Rows[0]["bookBeginDt"]!=null)
                 {
-                    strYrBeginDt = Utility.CleanDate(myHoLocDS.Tables[0].Rows[0]["bookBeginDt"].ToString());
+                    hoBookBeginDt = Utility.CleanDate(myHoLocDS.Tables[0].Rows[0]["bookBeginDt"].ToString());
                 }
 
             }
             if (hoLocId == strLocID)
             {
-                return strYrBeginDt;
+                return hoBookBeginDt;
             }
 
             DataSet myLocDS = myLocDB.getByID(strLocID);
@@ -576,17 +573,17 @@ namespace DataAccess
             }
             if (myLocDS.Tables[0].Rows.Count == 0)
             {
-                return strYrBeginDt;
-            }
-            hoBookBeginDt=Utility.CleanDate(myLocDS.Tables[0].Rows[0]["bookBeginDt"].ToString());
-
-            if (strYrBeginDt == string.Empty || (hoBookBeginDt != string.Empty && DateTime.Parse(strYrBeginDt) > DateTime.Parse(hoBookBeginDt)))
-            {
                 return hoBookBeginDt;
+            }
+            locBookBeginDt=Utility.CleanDate(myLocDS.Tables[0].Rows[0]["bookBeginDt"].ToString());
+
+            if (hoBookBeginDt == string.Empty || (locBookBeginDt != string.Empty && DateTime.Parse(hoBookBeginDt) > DateTime.Parse(locBookBeginDt)))
+            {
+                return locBookBeginDt;
             }
             else
             {
-                return strYrBeginDt;
+                return hoBookBeginDt;
             }
 
         }
