@@ -26,7 +26,7 @@ namespace DataAccess
             try
             {
                 DataBase myData = new DataBase();
-                replanceTranNo(formDS);
+                replaceTranNo(formDS);
                 myData.prepareDsForUpdation(formDS,"Form",entry);
                
                 using (IDbConnection conn = myData.GetConnection())
@@ -49,10 +49,9 @@ namespace DataAccess
             }
         }
 
-        private void replanceTranNo(DataSet ds)
+        private void replaceTranNo(DataSet ds)
         {
-            string tnoStr = string.Empty;
-            tnoStr = TranDB.getTranNo();
+            string tnoStr = TranDB.getTranNo();
             foreach (DataRow dr in ds.Tables["Form"].Rows)
             {
                 if (dr.RowState != DataRowState.Deleted)
