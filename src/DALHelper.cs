@@ -264,7 +264,7 @@ namespace DataAccess
             }
             catch (Exception exception)
             {
-                strErr = exception.Message.ToString();
+                strErr = exception.Message;
             }
             return (strErr == null) ? string.Empty : strErr.ToString();
         }
@@ -708,7 +708,7 @@ namespace DataAccess
             if (strAppPath.StartsWith(@"\"))
             {
                 string[] AppPath = strAppPath.Split(@"\".ToCharArray());
-                strCurrSysName = AppPath[2].ToString();
+                strCurrSysName = AppPath[2];
             }
 
             string strCurrMacId = "NIL";
@@ -776,7 +776,7 @@ namespace DataAccess
             if (strAppPath.StartsWith(@"\"))
             {
                 string[] AppPath = strAppPath.Split(@"\".ToCharArray());
-                strCurrSysName = AppPath[2].ToString();
+                strCurrSysName = AppPath[2];
             }
 
             string strCurrMacId = "NIL";
@@ -843,7 +843,7 @@ namespace DataAccess
             if (strAppPath.StartsWith(@"\"))
             {
                 string[] AppPath = strAppPath.Split(@"\".ToCharArray());
-                strCurrSysName = AppPath[2].ToString();
+                strCurrSysName = AppPath[2];
             }
 
             string strCurrMacId = "NIL";
@@ -913,7 +913,7 @@ namespace DataAccess
             if (strAppPath.StartsWith(@"\"))
             {
                 string[] AppPath = strAppPath.Split(@"\".ToCharArray());
-                strCurrSysName = AppPath[2].ToString();
+                strCurrSysName = AppPath[2];
             }
 
             string strCurrMacId = "NIL";
