@@ -12,7 +12,7 @@ namespace DataAccess
 {
     public class DALHelper
     {
-        #region Storage Procedures
+        #region External Methods
 
         [DllImport("iphlpapi.dll", ExactSpelling = true)]
         private static extern int SendARP(int DestIP, int SrcIP, byte[] pMacAddr, ref uint PhyAddrLen);
@@ -65,14 +65,14 @@ namespace DataAccess
         public string getLastBackUpDate(string dbName)
         {
             string strQry = @"SELECT top 1 backup_finish_date  AS backup_finish_date  FROM  msdb.dbo.backupset WHERE type = 'D' ";
-            object strLogDtTime;
+            object objBackUpDt;
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {  
             strQry += " AND database_name = '" + EscapeSql(dbName) + "' order by backup_finish_date desc";
-            strLogDtTime = db.ExecuteScalar(con, CommandType.Text, strQry);
+            objBackUpDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strLogDtTime != null && strLogDtTime != DBNull.Value) ? strLogDtTime.ToString() : String.Empty;
+            return (objBackUpDt != null && objBackUpDt != DBNull.Value) ? objBackUpDt.ToString() : String.Empty;
         }
 
         public string getLastBackUpLogDate()
@@ -87,14 +87,14 @@ namespace DataAccess
         public string getLastBackUpLogDate(string dbName)
         {
             string strQry = @"SELECT top 1 backup_finish_date  AS backup_finish_date  FROM  msdb.dbo.backupset WHERE type = 'L' ";
-            object strLogDtTime;
+            object objBackUpDt;
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {  
             strQry += " AND database_name = '" + EscapeSql(dbName) + "' order by backup_finish_date desc";
-            strLogDtTime = db.ExecuteScalar(con, CommandType.Text, strQry);
+            objBackUpDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strLogDtTime != null && strLogDtTime != DBNull.Value) ? strLogDtTime.ToString() : String.Empty;
+            return (objBackUpDt != null && objBackUpDt != DBNull.Value) ? objBackUpDt.ToString() : String.Empty;
         }
 
         public bool isDbEnable_Broker()
@@ -345,36 +345,36 @@ namespace DataAccess
 
         public string getLastSyncDate(string filterCondtion)
         {
-            object strStatus;
+            object objSyncDt;
             DataBase db = new DataBase();
             string strQry = @"select max(tdt) from syncmast where r=0  and t=0  and " + filterCondtion;
             using (IDbConnection con = db.GetConnection())
             {
-                strStatus = db.ExecuteScalar(con, CommandType.Text, strQry);
+                objSyncDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strStatus != DBNull.Value && strStatus != null) ? strStatus.ToString() : string.Empty;
+            return (objSyncDt != DBNull.Value && objSyncDt != null) ? objSyncDt.ToString() : string.Empty;
         }
 
         public static string getNextDisplayId(string strCmdString)
         {
-            object strDisplayId;
+            object objDisplayId;
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {
-                strDisplayId = db.ExecuteScalar(con, CommandType.Text, strCmdString);
+                objDisplayId = db.ExecuteScalar(con, CommandType.Text, strCmdString);
             }
-            return (strDisplayId != DBNull.Value && strDisplayId != null) ? strDisplayId.ToString() : string.Empty;
+            return (objDisplayId != DBNull.Value && objDisplayId != null) ? objDisplayId.ToString() : string.Empty;
         }
 
         public static string getPrevDisplayId(string strCmdString)
         {
-            object strDisplayId;
+            object objDisplayId;
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {
-                strDisplayId = db.ExecuteScalar(con, CommandType.Text, strCmdString);
+                objDisplayId = db.ExecuteScalar(con, CommandType.Text, strCmdString);
             }
-            return (strDisplayId != DBNull.Value && strDisplayId != null) ? strDisplayId.ToString() : string.Empty;
+            return (objDisplayId != DBNull.Value && objDisplayId != null) ? objDisplayId.ToString() : string.Empty;
         }
 
         public bool updateMACAddressListToCompany(string strMACAddress)
@@ -673,12 +673,12 @@ namespace DataAccess
         {
             string strQry = "Select MajorVerSyncDt from AuthDevice where AuthDeviceId = '" + EscapeSql(AuthDeviceId) + "'";
             DataBase db = new DataBase();
-            object strStatus;
+            object objSyncDt;
             using (IDbConnection con = db.GetConnection())
             {
-                strStatus = db.ExecuteScalar(con, CommandType.Text, strQry);
+                objSyncDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strStatus != null && strStatus != DBNull.Value) ? strStatus.ToString() : string.Empty;
+            return (objSyncDt != null && objSyncDt != DBNull.Value) ? objSyncDt.ToString() : string.Empty;
         }
 
         public static string getMajorVerSyncDt()
@@ -721,12 +721,12 @@ namespace DataAccess
 
             strQry = "Select MajorVerSyncDt from AuthDevice where AisCustId = '" + EscapeSql(strAisCustId) + "' and SysName='" + EscapeSql(strCurrSysName) + "' and MacId='" + EscapeSql(strCurrMacId) + "'";
             DataBase db = new DataBase();
-            object strStatus;
+            object objSyncDt;
             using (IDbConnection con = db.GetConnection())
             {
-                strStatus = db.ExecuteScalar(con, CommandType.Text, strQry);
+                objSyncDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strStatus != null && strStatus != DBNull.Value) ? strStatus.ToString() : string.Empty;
+            return (objSyncDt != null && objSyncDt != DBNull.Value) ? objSyncDt.ToString() : string.Empty;
         }
 
         public static bool updateMajorVerSyncDt(string AuthDeviceId, string majorVerDt)
@@ -808,12 +808,12 @@ namespace DataAccess
         {
             string strQry = "Select MinorVerSyncDt from AuthDevice where AuthDeviceId = '" + EscapeSql(AuthDeviceId) + "'";
             DataBase db = new DataBase();
-            object strStatus;
+            object objSyncDt;
             using (IDbConnection con = db.GetConnection())
             {
-                strStatus = db.ExecuteScalar(con, CommandType.Text, strQry);
+                objSyncDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strStatus != null && strStatus != DBNull.Value) ? strStatus.ToString() : string.Empty;
+            return (objSyncDt != null && objSyncDt != DBNull.Value) ? objSyncDt.ToString() : string.Empty;
         }
 
         public static string getMinorVerSyncDt()
@@ -858,12 +858,12 @@ namespace DataAccess
 
             strQry = "Select MinorVerSyncDt from AuthDevice where AisCustId = '" + EscapeSql(strAisCustId) + "' and SysName='" + EscapeSql(strCurrSysName) + "' and MacId='" + EscapeSql(strCurrMacId) + "'";
             DataBase db = new DataBase();
-            object strStatus;
+            object objSyncDt;
             using (IDbConnection con = db.GetConnection())
             {
-                strStatus = db.ExecuteScalar(con, CommandType.Text, strQry);
+                objSyncDt = db.ExecuteScalar(con, CommandType.Text, strQry);
             }
-            return (strStatus != null && strStatus != DBNull.Value) ? strStatus.ToString() : string.Empty;
+            return (objSyncDt != null && objSyncDt != DBNull.Value) ? objSyncDt.ToString() : string.Empty;
         }
 
         public static bool updateMinorVerSyncDt(string AuthDeviceId, string minorVerDt)
